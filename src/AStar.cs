@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -122,4 +123,61 @@ public class TileMap
       }
   }
    
+}
+
+public class AStar
+{
+  /// <summary>
+  /// A* over GameData.Map, four-way with a cost of one a step and the Manhattan distance as the
+  /// estimate. Returns the path from start to goal, both included; empty when goal can't be
+  /// reached.
+  /// </summary>
+  public static List<Node> Search(Node start, Node goal)
+  {
+    GameData.Map.Reset();
+    ArrayList open = new ArrayList();
+    ArrayList closed = new ArrayList();
+    ArrayList neighbors = new ArrayList();
+
+    start.costSoFar = 0;
+    start.estimatedTotalCost = Estimate(start, goal);
+    open.Add(start);
+
+    while (open.Count > 0)
+      {
+	open.Sort();
+	Node node = (Node)open[0];
+	open.RemoveAt(0);
+
+	if (node == goal)
+	  {
+	    List<Node> path = new List<Node>();
+	    for (Node n = goal; n != null; n = n.parent)
+	      path.Insert(0, n);
+	    return path;
+	  }
+	closed.Add(node);
+
+	neighbors.Clear();
+	GameData.Map.GetNeighbors(node, goal, neighbors);
+	foreach (Node n in neighbors)
+	  {
+	    float cost = node.costSoFar + 1;
+	    if (closed.Contains(n) || (open.Contains(n) && cost >= n.costSoFar))
+	      continue;
+
+	    n.costSoFar = cost;
+	    n.estimatedTotalCost = cost + Estimate(n, goal);
+	    n.parent = node;
+	    if (!open.Contains(n))
+	      open.Add(n);
+	  }
+      }
+    return new List<Node>();
+  }
+
+  private static float Estimate(Node node, Node goal)
+  {
+    return Mathf.Abs(node.position.x - goal.position.x) + Mathf.Abs(node.position.y - goal.position.y);
+  }
 }

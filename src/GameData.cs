@@ -35,13 +35,19 @@ public static class GameData
     public static readonly Color[] PlayerColors =
     {
         new Color(1f/0xFF*0x3F, 1f/0xFF*0x6D, 1f/0xFF*0xCB, 1f),
+        new Color(1f/0xFF*0xCB, 1f/0xFF*0x3F, 1f/0xFF*0x3F, 1f),
+        new Color(1f/0xFF*0x3F, 1f/0xFF*0xCB, 1f/0xFF*0x5A, 1f),
+        new Color(1f/0xFF*0xCB, 1f/0xFF*0xB4, 1f/0xFF*0x3F, 1f),
     };
 
-    public static TileMap Map;
+    /// <summary>
+    /// The board's tiles 0 to 12 each way, with the factory and home tiles beyond it.
+    /// </summary>
+    public static TileMap Map = new TileMap(17, 16);
 
     public static readonly Vector2 HomeTile = new Vector2(8, 15);
     public static readonly Vector2 FactoryTile = new Vector2(16, 15);
 
-    public static bool CamLock;
-    public static uint EnemyCounter;
+    public static bool CamLock = true;
+    public static uint EnemyCounter = 1;
 }

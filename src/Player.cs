@@ -298,8 +298,8 @@ internal class Player : MonoBehaviour
 
             var marked = new List<GameObject>();
             // Each shot picks the nearest enemy not already marked, hit or killed; LevelShots sets
-            // how many per level.
-            for (var s = 0; s < GameData.LevelShots[State.Level]; s++)
+            // how many per level, up to the ids that a message carries.
+            for (var s = 0; s < GameData.LevelShots[State.Level] && s < State.ShotEnemyIds.Length; s++)
             {
                 var minDistance = float.MaxValue;
                 GameObject target = null;
@@ -502,6 +502,40 @@ internal class Player : MonoBehaviour
                 sinceStartedShooting = 0;
             }
         }
+    }
+
+    /// <summary>
+    /// A remote player's datagram becomes its State. The first one puts the avatar on its tile at
+    /// once; later ones leave the tile change in positionDelta, so UpdateFromState lays the walls.
+    /// </summary>
+    public void OnMessage(Message message)
+    {
+        sinceMessage = 0;
+        if (!firstMsg)
+            positionDelta = new Vector2(message.X - State.X, message.Y - State.Y);
+
+        var wasMoving = State.IsMoving;
+        State.X = message.X;
+        State.Y = message.Y;
+        State.LooksUp = message.LooksUp;
+        State.LooksDown = message.LooksDown;
+        State.LooksLeft = message.LooksLeft;
+        State.LooksRight = message.LooksRight;
+        State.IsMoving = message.IsMoving;
+        State.Experience = message.Experience;
+        State.IsShooting = message.IsShooting;
+        message.ShotEnemyIds.CopyTo(State.ShotEnemyIds, 0);
+
+        if (firstMsg)
+        {
+            StartAt(message.X - 127, message.Y - 127);
+            firstMsg = false;
+        }
+
+        ChooseAnimation(wasMoving, State.IsMoving);
+        // Before Start has run there is no head to put the upgrade on; Start syncs the level.
+        if (LawnHead != null)
+            SyncLevel();
     }
 
     private bool hasHadInput = false;

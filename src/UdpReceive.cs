@@ -47,7 +47,7 @@ internal class UdpReceive : MonoBehaviour
     {
         client = new UdpClient(UdpConstants.Port);
         var anyIP = new IPEndPoint(IPAddress.Any, UdpConstants.Port);
-        client.JoinMulticastGroup(new IPAddress(new byte[] { 224, 0, 0, 1 }));
+        client.JoinMulticastGroup(new IPAddress(new byte[] { 224, 0, 0, 1 }), UdpConstants.Interface ?? IPAddress.Any);
 
         while (doLoop)
         {

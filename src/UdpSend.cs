@@ -12,6 +12,8 @@ internal class UdpSend : MonoBehaviour
         // Messages go to the all-hosts multicast group, which the receiver joins.
         remoteEndPoint = new IPEndPoint(new IPAddress(new byte[] { 224, 0, 0, 1 }), UdpConstants.Port);
         client = new UdpClient();
+        if (UdpConstants.Interface != null)
+            client.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, UdpConstants.Interface.GetAddressBytes());
 
         Debug.Log("Started UDP sender");
     }
