@@ -218,6 +218,27 @@ public class GameTests
     });
 
     [Fact]
+    public void AJoiningGameTakesTheNextIdAndLeavesTheCounterToTheLowest() => InChild(() =>
+    {
+        using var peer = new UdpClient();
+        peer.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, UdpConstants.Interface.GetAddressBytes());
+        var state = new Message { PlayerId = 1, X = 127 + 4, Y = 127 + 4 }.Serialize();
+        using var timer = new System.Threading.Timer(_ => peer.Send(state, 21, "224.0.0.1", UdpConstants.Port), null, 0, 20);
+
+        Until(() => GameObject.Find("Player1") != null);
+        Until(() => GameObject.Find("Player2") != null);
+        var local = GameObject.Find("Player2").GetComponent<Player>();
+        Assert.True(local.IsLocal);
+        Assert.Equal(new Vector3(-8, 0, 8), local.transform.position);
+        var textures = GameObject.Find("Server").GetComponent<UdpReceive>().PlayerTextures;
+        Assert.Same(textures[1], Util.FindChild(local.gameObject, "LawnHead").renderer.material.GetTexture("_MainTex"));
+
+        Until(() => Log.ToString().Contains("Enemy #1 generated"));
+        Frames(0.2f);
+        Assert.DoesNotContain("will attempt to sync", Log.ToString());
+    });
+
+    [Fact]
     public void TheCameraFollowsAndKeysMuteAndQuit() => InChild(() =>
     {
         Frames(0.6f);
