@@ -48,6 +48,12 @@ public static class GameData
     public static readonly Vector2 HomeTile = new Vector2(8, 15);
     public static readonly Vector2 FactoryTile = new Vector2(16, 15);
 
+    /// <summary>
+    /// Holds the camera still until the local player's first move.
+    /// </summary>
     public static bool CamLock = true;
+    /// <summary>
+    /// Enemies count from 1, as after a join: 0 stands for no enemy in a message's ids.
+    /// </summary>
     public static uint EnemyCounter = 1;
 }
