@@ -26,6 +26,16 @@ public class GameTests
         return enemy;
     }
 
+    /// <summary>
+    /// A second player: the test's own socket, sending to the group over MULTICAST_INTERFACE.
+    /// </summary>
+    private static UdpClient Peer()
+    {
+        var peer = new UdpClient();
+        peer.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, UdpConstants.Interface.GetAddressBytes());
+        return peer;
+    }
+
     [Fact]
     public void TheExampleTakesTypedCommandsUntilEscape()
     {
@@ -174,8 +184,7 @@ public class GameTests
     public void DatagramsDriveARemotePlayer() => InChild(() =>
     {
         Frames(0.6f);
-        using var peer = new UdpClient();
-        peer.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, UdpConstants.Interface.GetAddressBytes());
+        using var peer = Peer();
         var state = new Message { PlayerId = 2, X = 127 - 4, Y = 127 + 4 };
         void Send() => peer.Send(state.Serialize(), 21, "224.0.0.1", UdpConstants.Port);
 
@@ -220,8 +229,7 @@ public class GameTests
     [Fact]
     public void AJoiningGameTakesTheNextIdAndLeavesTheCounterToTheLowest() => InChild(() =>
     {
-        using var peer = new UdpClient();
-        peer.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, UdpConstants.Interface.GetAddressBytes());
+        using var peer = Peer();
         var state = new Message { PlayerId = 1, X = 127 + 4, Y = 127 + 4 }.Serialize();
         using var timer = new System.Threading.Timer(_ => peer.Send(state, 21, "224.0.0.1", UdpConstants.Port), null, 0, 20);
 
