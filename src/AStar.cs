@@ -163,13 +163,14 @@ public class AStar
 	foreach (Node n in neighbors)
 	  {
 	    float cost = node.costSoFar + 1;
-	    if (closed.Contains(n) || (open.Contains(n) && cost >= n.costSoFar))
+	    bool isOpen = open.Contains(n);
+	    if (closed.Contains(n) || (isOpen && cost >= n.costSoFar))
 	      continue;
 
 	    n.costSoFar = cost;
 	    n.estimatedTotalCost = cost + Estimate(n, goal);
 	    n.parent = node;
-	    if (!open.Contains(n))
+	    if (!isOpen)
 	      open.Add(n);
 	  }
       }
