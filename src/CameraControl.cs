@@ -52,7 +52,7 @@ class CameraControl : MonoBehaviour {
 			if(currentCenter.sqrMagnitude == 0)
 				currentCenter = averagePosition;
 			else
-				currentCenter = Vector3.Lerp(currentCenter, averagePosition/2, 0.025f);
+				currentCenter = Vector3.Lerp(currentCenter, averagePosition, 0.025f);
 			// The fixed 0.025 factor is applied per frame, so smoothing speed depends on frame
 			// rate.
 			currentOffset = Vector3.Lerp(currentOffset, -averagePosition/2, 0.025f);

@@ -18,9 +18,9 @@ internal class UdpReceive : MonoBehaviour
     private bool doLoop = true;
 
     /// <summary>
-    /// Used as a lock: WaitOne then Set; Reset is never called, so it does not exclude.
+    /// Used as a lock: WaitOne takes it and resets it, Set gives it back.
     /// </summary>
-    private readonly ManualResetEvent Mutex = new ManualResetEvent(true);
+    private readonly AutoResetEvent Mutex = new AutoResetEvent(true);
     private readonly Queue<Message> MessageQueue = new Queue<Message>();
 
     void Start()
@@ -39,6 +39,8 @@ internal class UdpReceive : MonoBehaviour
     void OnApplicationQuit()
     {
         doLoop = false;
+        if (client != null)
+            client.Close();
         try { receiveThread.Abort(); }
         catch { }
     }
@@ -54,7 +56,7 @@ internal class UdpReceive : MonoBehaviour
             byte[] data = null;
             try
             {
-                // Receive errors, including the abort at quit, leave data null and the loop
+                // Receive errors, including the close at quit, leave data null and the loop
                 // continues.
                 data = client.Receive(ref anyIP);
             }
@@ -93,10 +95,8 @@ internal class UdpReceive : MonoBehaviour
         Player player;
         if (go == null)
         {
-            byte id;
-            // The new player gets a locally computed Id, not the message's; the message is applied
-            // only if they match.
-            Player.FindNewPlayerInfo(out id);
+            // The new player keeps the Id its own game chose, so later messages find it by name.
+            byte id = message.PlayerId;
 
             go = Instantiate(PlayerPrefab) as GameObject;
             go.name = "Player" + id;

@@ -224,6 +224,12 @@ public class GameTests
         Frames(2.3f);
         Assert.True(remote == null);
         Assert.Null(GameObject.Find("Wall"));
+
+        // A peer whose Id is not the next free one keeps its own.
+        state.PlayerId = 3;
+        Send();
+        Until(() => GameObject.Find("Player3") != null);
+        Assert.Null(GameObject.Find("Player2"));
     });
 
     [Fact]
