@@ -19,9 +19,9 @@ class Enemy : MonoBehaviour {
 	private void Start () {
 		Position = GameData.FactoryTile;
         
-        // Tile to world is (tile - 6) * 2, so tile (6, 6) maps to the world origin. Line 248
+        // Tile to world is (tile - 6) * 2, so tile (6, 6) maps to the world origin. Update
         // inverts this.
-        transform.position = new Vector3((Position.x - 6) * 2, 0, (Position.y - 6) * 2);
+        transform.position = new Vector3((Position.x - 6) * GameData.TileSize, 0, (Position.y - 6) * GameData.TileSize);
         
         rs = new Renderer[]{ gameObject.GetComponent<Renderer>() };
         if(rs[0] == null)
@@ -42,7 +42,7 @@ class Enemy : MonoBehaviour {
 		
 		float dt = Time.deltaTime;
 
-		Vector2 curSpot = new Vector2(transform.position.x / 2 + 6, transform.position.z / 2 + 6);
+		Vector2 curSpot = new Vector2(transform.position.x / GameData.TileSize + 6, transform.position.z / GameData.TileSize + 6);
 		// The path is searched again every frame from the rounded current tile, so blocking
 		// changes take effect at once. Index 0 is treated as the current tile and index 1 as the
 		// next step. An empty result keeps the old target.
@@ -53,8 +53,8 @@ class Enemy : MonoBehaviour {
 			Position = toGoal[1].position;
 		
 		// Horizontal movement
-		float xDiff = transform.position.x/2 + 6 - Position.x;
-		float zDiff = transform.position.z/2 + 6 - Position.y;
+		float xDiff = transform.position.x/GameData.TileSize + 6 - Position.x;
+		float zDiff = transform.position.z/GameData.TileSize + 6 - Position.y;
 		
 		bool moved = false;
 		// Each axis moves on its own with a 0.1-tile dead zone, so the enemy may move diagonally.

@@ -86,7 +86,7 @@ internal class Player : MonoBehaviour
         State.Y = (byte)(127 + y);
 
         // One grid tile is two world units.
-        transform.position = new Vector3(x * 2, 0, y * 2);
+        transform.position = new Vector3(x * GameData.TileSize, 0, y * GameData.TileSize);
     }
 
     void Update()
@@ -294,7 +294,7 @@ internal class Player : MonoBehaviour
         if (sinceShot > 2f && Input.GetKeyDown(KeyCode.Space))
         {
             // if delay & input, start looking for enemy
-            var playerPosition = new Vector2((State.X - 127) * 2, (State.Y - 127) * 2);
+            var playerPosition = new Vector2((State.X - 127) * GameData.TileSize, (State.Y - 127) * GameData.TileSize);
 
             var marked = new List<GameObject>();
             // Each shot picks the nearest enemy not already marked, hit or killed; LevelShots sets
@@ -317,7 +317,7 @@ internal class Player : MonoBehaviour
 
                 // Distance is in world units, halved to tiles, so only enemies within four tiles
                 // are fired at.
-                if (target != null && minDistance / 2 < 4)
+                if (target != null && minDistance / GameData.TileSize < 4)
                 {
                     sinceShot = 0;
                     var enemy = target.GetComponent<Enemy>();
@@ -347,8 +347,8 @@ internal class Player : MonoBehaviour
 
         // Offset from the target tile in tile units; the model walks at a fixed speed until within
         // 0.1 tile.
-        float x = transform.position.x / 2 + 127 - State.X,
-              y = transform.position.z / 2 + 127 - State.Y;
+        float x = transform.position.x / GameData.TileSize + 127 - State.X,
+              y = transform.position.z / GameData.TileSize + 127 - State.Y;
 
         if (Math.Abs(x) > 0.1f)
             transform.position -= (float)Math.Sign(x) * MovementSpeed * deltaTime * Vector3.right;
@@ -387,7 +387,7 @@ internal class Player : MonoBehaviour
                             wallComponent.TileY = (int)newTile.y;
 
                             var difference = positionDelta - lastPositionDelta;
-                            wall.transform.position = new Vector3((newTile.x - 127) * 2, 1.5f, (newTile.y - 127) * 2);
+                            wall.transform.position = new Vector3((newTile.x - 127) * GameData.TileSize, 1.5f, (newTile.y - 127) * GameData.TileSize);
 
                             if (difference.x == 1 && difference.y == 1)
                                 wall.transform.rotation = Quaternion.AngleAxis(-90, Vector3.up);
@@ -409,7 +409,7 @@ internal class Player : MonoBehaviour
                             var wallComponent = wall.GetComponent<Wall>();
                             wallComponent.TileX = (int)newTile.x;
                             wallComponent.TileY = (int)newTile.y;
-                            wall.transform.position = new Vector3((newTile.x - 127) * 2, 1.5f, (newTile.y - 127) * 2);
+                            wall.transform.position = new Vector3((newTile.x - 127) * GameData.TileSize, 1.5f, (newTile.y - 127) * GameData.TileSize);
 
                             if (positionDelta.x != 0)
                                 wall.transform.rotation = Quaternion.AngleAxis(90, Vector3.up);

@@ -149,7 +149,7 @@ internal class UdpReceive : MonoBehaviour
                     enemy.Position = GameData.FactoryTile;
                     // Factory tile converted to world space: tile 6 is the centre, two units per
                     // tile.
-                    enemy.transform.position = new Vector3((GameData.FactoryTile.x - 6) * 2, 0, (GameData.FactoryTile.y - 6) * 2);
+                    enemy.transform.position = new Vector3((GameData.FactoryTile.x - 6) * GameData.TileSize, 0, (GameData.FactoryTile.y - 6) * GameData.TileSize);
                 }
             }
 
