@@ -13,8 +13,8 @@ public class Danger : MonoBehaviour {
 			{
 				Vector3 ePos = e.transform.position;
 				// Distance is measured from the fixed point (0, 0, 10), not from any player.
-				Vector3 playerPos = new Vector3(0, 0, 10);
-				if(Vector3.Distance(ePos, playerPos) < 5)
+				Vector3 dangerPoint = new Vector3(0, 0, 10);
+				if(Vector3.Distance(ePos, dangerPoint) < 5)
 					flashing = true;
 			}
 		}

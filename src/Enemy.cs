@@ -102,12 +102,12 @@ class Enemy : MonoBehaviour {
 	private void DieSlowly()
 	{
 		sinceDead += Time.deltaTime;
-		float dirtyAlpha = 1 - Mathf.Clamp01(this.sinceDead / Enemy.FadeoutTime);
+		float alpha = 1 - Mathf.Clamp01(this.sinceDead / Enemy.FadeoutTime);
 		foreach(Renderer r in rs)
 		{
 			// Particle renderers keep their alpha.
 			if(r.gameObject.particleEmitter == null)
-				r.material.color = new Color(r.material.color.r, r.material.color.g, r.material.color.b, dirtyAlpha);
+				r.material.color = new Color(r.material.color.r, r.material.color.g, r.material.color.b, alpha);
 		}
 		// Alpha reaches 0 at 0.5 seconds, but the object lives until 1.5 seconds.
 		if(sinceDead >= Enemy.FadeoutTime*3)

@@ -4,7 +4,7 @@ class EnemyFactory : MonoBehaviour {
 	
 	public GameObject EnemyPrefab; // An instance of a tower defense enemy.
 	
-	private float spawnFrequency;
+	private float spawnInterval;
 	/// <summary>
 	/// These are static so Reset works without an instance. Every factory shares one timer.
 	/// </summary>
@@ -24,14 +24,14 @@ class EnemyFactory : MonoBehaviour {
 		}
 		// The spawn interval shrinks with total player XP. With 0 XP it is 5 seconds; with 20 XP
 		// it is 5/3, about 1.67 seconds.
-		spawnFrequency = 5/(sumXP/10 + 1);
+		spawnInterval = 5/(sumXP/10 + 1);
 		
 		sinceGameStarted += Time.deltaTime;
 		sinceSpawn += Time.deltaTime;
-		if (sinceSpawn > spawnFrequency)
+		if (sinceSpawn > spawnInterval)
 		{
 			// Subtracting keeps the overshoot, but at most one enemy spawns per frame.
-			sinceSpawn -= spawnFrequency;
+			sinceSpawn -= spawnInterval;
 			GameObject spawn = Instantiate(EnemyPrefab) as GameObject;
 			// Enemy.Start replaces this position from FactoryTile before the first Update.
 			spawn.transform.position = new Vector3(0, 0, -12);

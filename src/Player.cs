@@ -157,10 +157,10 @@ internal class Player : MonoBehaviour
 
         if (State.Level < 7)
         {
-            float lastLevel = (State.Level != 0) ? GameData.LevelExperience[State.Level - 1] : 0;
+            float lastLevelExperience = (State.Level != 0) ? GameData.LevelExperience[State.Level - 1] : 0;
             // Progress within the current level, e.g. thresholds 100 and 250 with 175 experience
             // give 0.5.
-            float ratio = (State.Experience - lastLevel) / (GameData.LevelExperience[State.Level] - lastLevel);
+            float ratio = (State.Experience - lastLevelExperience) / (GameData.LevelExperience[State.Level] - lastLevelExperience);
             // Keeps the bar from collapsing to zero scale.
             if (ratio < 0.001f) ratio = 0.001f;
             UiBar.transform.localScale = new Vector3(Mathf.Lerp(UiBar.transform.localScale.x, ratio * 0.2092277f, .1f), 0.0137903f, 0.008856604f);
@@ -358,9 +358,9 @@ internal class Player : MonoBehaviour
         if (positionDelta.x != 0 || positionDelta.y != 0)
         {
             // The tile just left, where the wall is placed.
-            var newTile = new Vector2(State.X - positionDelta.x, State.Y - positionDelta.y);
+            var leftTile = new Vector2(State.X - positionDelta.x, State.Y - positionDelta.y);
             {
-                var actualTile = new Vector2(newTile.x - 127 + 6, newTile.y - 127 + 6);
+                var actualTile = new Vector2(leftTile.x - 127 + 6, leftTile.y - 127 + 6);
                 // No wall on the home tile or the tile just below it.
                 if (actualTile.x != GameData.HomeTile.x || actualTile.y != GameData.HomeTile.y)
                 {
@@ -383,11 +383,11 @@ internal class Player : MonoBehaviour
                             cube2.renderer.material.SetColor("_TintColor", GameData.PlayerColors[(Id - 1) % 4]);
 
                             var wallComponent = wall.GetComponent<Wall>();
-                            wallComponent.TileX = (int)newTile.x;
-                            wallComponent.TileY = (int)newTile.y;
+                            wallComponent.TileX = (int)leftTile.x;
+                            wallComponent.TileY = (int)leftTile.y;
 
                             var difference = positionDelta - lastPositionDelta;
-                            wall.transform.position = new Vector3((newTile.x - 127) * GameData.TileSize, 1.5f, (newTile.y - 127) * GameData.TileSize);
+                            wall.transform.position = new Vector3((leftTile.x - 127) * GameData.TileSize, 1.5f, (leftTile.y - 127) * GameData.TileSize);
 
                             if (difference.x == 1 && difference.y == 1)
                                 wall.transform.rotation = Quaternion.AngleAxis(-90, Vector3.up);
@@ -407,9 +407,9 @@ internal class Player : MonoBehaviour
                             cube.renderer.material.SetColor("_TintColor", GameData.PlayerColors[(Id - 1) % 4]);
 
                             var wallComponent = wall.GetComponent<Wall>();
-                            wallComponent.TileX = (int)newTile.x;
-                            wallComponent.TileY = (int)newTile.y;
-                            wall.transform.position = new Vector3((newTile.x - 127) * GameData.TileSize, 1.5f, (newTile.y - 127) * GameData.TileSize);
+                            wallComponent.TileX = (int)leftTile.x;
+                            wallComponent.TileY = (int)leftTile.y;
+                            wall.transform.position = new Vector3((leftTile.x - 127) * GameData.TileSize, 1.5f, (leftTile.y - 127) * GameData.TileSize);
 
                             if (positionDelta.x != 0)
                                 wall.transform.rotation = Quaternion.AngleAxis(90, Vector3.up);
@@ -433,13 +433,13 @@ internal class Player : MonoBehaviour
                             GameData.Map.GetNode(actualTile.x, actualTile.y).obstacleCount--;
                         }
 
-                        var prevTileX = State.X - 127 + 6;
-                        var prevTileY = State.Y - 127 + 6;
-                        if (prevTileX != GameData.HomeTile.x || prevTileY != GameData.HomeTile.y)
+                        var currentTileX = State.X - 127 + 6;
+                        var currentTileY = State.Y - 127 + 6;
+                        if (currentTileX != GameData.HomeTile.x || currentTileY != GameData.HomeTile.y)
                         {
-                            if (prevTileX != GameData.HomeTile.x || prevTileY != GameData.HomeTile.y - 1)
+                            if (currentTileX != GameData.HomeTile.x || currentTileY != GameData.HomeTile.y - 1)
                             {
-                                GameData.Map.GetNode(prevTileX, prevTileY).obstacleCount++;
+                                GameData.Map.GetNode(currentTileX, currentTileY).obstacleCount++;
                             }
                         }
                     }

@@ -114,13 +114,13 @@ internal class UdpReceive : MonoBehaviour
                 Destroy(obj);
             }
             
-            var go2 = Util.FindChild(go, "RangePrefab");
+            var range = Util.FindChild(go, "RangePrefab");
             // Removed immediately so the next Find does not return the same child again.
-            while (go2 != null)
+            while (range != null)
             {
-                DestroyImmediate(go2);
-                try { go2 = Util.FindChild(go, "RangePrefab"); }
-                catch { go2 = null; }
+                DestroyImmediate(range);
+                try { range = Util.FindChild(go, "RangePrefab"); }
+                catch { range = null; }
             }
 
             var ui = Util.FindChild(go, "UI");

@@ -47,7 +47,7 @@ internal class Wall : MonoBehaviour
         {
             // The fade factor is taken before sinceDead grows, so the first dead frame still draws
             // at full strength. For example, at 0.25 seconds dead the factor is 0.5.
-            var dd = 1f - Mathf.Clamp01(sinceDead/FadeoutTime);
+            var fade = 1f - Mathf.Clamp01(sinceDead/FadeoutTime);
             sinceDead += Time.deltaTime;
             for (int i = 0; i < rs.Length; ++i)
             {
@@ -56,9 +56,9 @@ internal class Wall : MonoBehaviour
                 try
                 {
                     var mat = r.material;
-                    var c = new Color(originColor[i].r*dd, originColor[i].g*dd, originColor[i].b*dd, dd);
+                    var c = new Color(originColor[i].r*fade, originColor[i].g*fade, originColor[i].b*fade, fade);
                     mat.color = c;
-                    r.material.SetColor("_TintColor", originColor[i]*dd);
+                    r.material.SetColor("_TintColor", originColor[i]*fade);
                 }
                 catch (Exception)
                 {
