@@ -80,16 +80,14 @@ public class TileMap
 
   public Node GetNode(int x, int y)
   {
-    int num =  y*width + x;
-    return nodes[num];
+    return nodes[y*width + x];
   }
     
   public Node GetNode(float x, float y)
   {
     // Both coordinates are truncated toward zero and not range-checked. Callers must keep them
     // inside width and height.
-    int num =  (int)y*width + (int)x;
-    return nodes[num];
+    return nodes[(int)y*width + (int)x];
   }
 
   /// <summary>

@@ -19,7 +19,7 @@ public class Danger : MonoBehaviour {
 			}
 		}
 		if(flashing)
-			renderer.material.SetColor("_TintColor", new Color(.5f, .5f, .5f, (float) Mathf.Sin(Time.time * 20.0f) / 2.0f + 0.5f));
+			renderer.material.SetColor("_TintColor", new Color(.5f, .5f, .5f, Mathf.Sin(Time.time * 20.0f) / 2.0f + 0.5f));
 		else
 			renderer.material.SetColor("_TintColor", new Color(.5f, .5f, .5f, 0));
 	}

@@ -166,12 +166,12 @@ internal class Player : MonoBehaviour
             UiBar.transform.localScale = new Vector3(Mathf.Lerp(UiBar.transform.localScale.x, ratio * 0.2092277f, .1f), 0.0137903f, 0.008856604f);
             // Shifts the bar so its left edge stays put as it grows: full width gives x 0, half
             // width gives 0.5.
-            UiBar.transform.localPosition = new Vector3((-UiBar.transform.localScale.x / 0.2092277f + 1) * 1f, 0.3858342f, 0.02075794f);
+            UiBar.transform.localPosition = new Vector3(-UiBar.transform.localScale.x / 0.2092277f + 1, 0.3858342f, 0.02075794f);
         }
         else
         {
             UiBar.transform.localScale = new Vector3(Mathf.Lerp(UiBar.transform.localScale.x, 0.2092277f, .1f), 0.0137903f, 0.008856604f);
-            UiBar.transform.localPosition = new Vector3((-UiBar.transform.localScale.x / 0.2092277f + 1) * 1f, 0.3858342f, 0.02075794f);
+            UiBar.transform.localPosition = new Vector3(-UiBar.transform.localScale.x / 0.2092277f + 1, 0.3858342f, 0.02075794f);
         }
     }
 
@@ -343,7 +343,7 @@ internal class Player : MonoBehaviour
         else if (State.LooksDown)
             transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.AngleAxis(180, Vector3.up), deltaTime * RotationSpeed);
         else
-            transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.AngleAxis(00, Vector3.up), deltaTime * RotationSpeed);
+            transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.AngleAxis(0, Vector3.up), deltaTime * RotationSpeed);
 
         // Offset from the target tile in tile units; the model walks at a fixed speed until within
         // 0.1 tile.
@@ -351,9 +351,9 @@ internal class Player : MonoBehaviour
               y = transform.position.z / GameData.TileSize + 127 - State.Y;
 
         if (Math.Abs(x) > 0.1f)
-            transform.position -= (float)Math.Sign(x) * MovementSpeed * deltaTime * Vector3.right;
+            transform.position -= Math.Sign(x) * MovementSpeed * deltaTime * Vector3.right;
         if (Math.Abs(y) > 0.1f)
-            transform.position -= (float)Math.Sign(y) * MovementSpeed * deltaTime * Vector3.forward;
+            transform.position -= Math.Sign(y) * MovementSpeed * deltaTime * Vector3.forward;
 
         if (positionDelta.x != 0 || positionDelta.y != 0)
         {

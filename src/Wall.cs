@@ -56,8 +56,7 @@ internal class Wall : MonoBehaviour
                 try
                 {
                     var mat = r.material;
-                    var c = new Color(originColor[i].r*fade, originColor[i].g*fade, originColor[i].b*fade, fade);
-                    mat.color = c;
+                    mat.color = new Color(originColor[i].r*fade, originColor[i].g*fade, originColor[i].b*fade, fade);
                     r.material.SetColor("_TintColor", originColor[i]*fade);
                 }
                 catch (Exception)
